@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using GraphControl3;
 using NationalInstruments.UI.WindowsForms;
@@ -81,6 +82,27 @@ namespace GraphControl3.Tests
                 script.Plot2DArrayData(VBScriptTable(Rows), "SingleX-MultipleY", "Row Based", null, 1);
                 script.Plot2DArrayData(VBScriptTable(Rows), "MultipleY", "Row Based", null, 1);
                 Assert.Equal(1 + 2 + 3, GraphOf(control).Plots.Count);
+            }
+        }
+
+        [Fact]
+        public void ObjectSafetyMarksTheDispatchInterfacesSafeToScriptAndThePersistenceOnesToInitialize()
+        {
+            using (GraphControl3 control = new GraphControl3())
+            {
+                IObjectSafety safety = control;
+                Guid dispatch = new Guid("00020400-0000-0000-C000-000000000046");
+                Guid propertyBag = new Guid("37D84F60-42CB-11CE-8135-00AA004BB851");
+                Guid other = Guid.NewGuid();
+                int supported = 0, enabled = 0;
+
+                Assert.Equal(0, safety.GetInterfaceSafetyOptions(ref dispatch, ref supported, ref enabled));
+                Assert.Equal(new[] { 3, 1 }, new[] { supported, enabled });
+                Assert.Equal(0, safety.GetInterfaceSafetyOptions(ref propertyBag, ref supported, ref enabled));
+                Assert.Equal(2, enabled);
+                Assert.Equal(unchecked((int)0x80004002), safety.GetInterfaceSafetyOptions(ref other, ref supported, ref enabled));
+                Assert.Equal(0, safety.SetInterfaceSafetyOptions(ref dispatch, 1, 1));
+                Assert.Equal(unchecked((int)0x80004005), safety.SetInterfaceSafetyOptions(ref dispatch, 2, 2));
             }
         }
     }
