@@ -2,13 +2,15 @@ using System;
 using System.Linq;
 using GraphControl3;
 using NationalInstruments.UI.WindowsForms;
+using ScriptEngine;
 using Xunit;
 
 namespace GraphControl3.Tests
 {
     /// <summary>
     /// Drives GraphControl3 as a host does: created with its constructor, called through
-    /// _GraphControl3 with VBScript arrays (object[], a table as object[] of object[] rows).
+    /// _GraphControl3 with VBScript arrays (object[], a table as object[] of object[] rows) or
+    /// JavaScript array objects.
     /// </summary>
     public class GraphControl3Tests
     {
@@ -25,14 +27,28 @@ namespace GraphControl3.Tests
             return rows.Select(row => (object)row.Cast<object>().ToArray()).ToArray();
         }
 
-        /// <summary>
-        /// The data of the plots that Plot2DArrayData added beside the template plot.
-        /// </summary>
-        private static double[][][] Plot2D(double[][] table, string dataLayout, string dataOrientation, object legacyFlag, object xInc)
+        private static object JavaScriptTable(double[][] rows)
+        {
+            return JavaScriptArray.Create(rows.Select(row => JavaScriptArray.Create(row.Cast<object>().ToArray())).ToArray());
+        }
+
+        private static double[] PlotY(object yData)
         {
             using (GraphControl3 control = new GraphControl3())
             {
-                ((_GraphControl3)control).Plot2DArrayData(VBScriptTable(table), dataLayout, dataOrientation, legacyFlag, xInc);
+                ((_GraphControl3)control).PlotY(yData, 1, 2);
+                return GraphOf(control).Plots.Single().PlotData.SelectMany(values => values).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// The data of the plots that Plot2DArrayData added beside the template plot.
+        /// </summary>
+        private static double[][][] Plot2D(object table, string dataLayout, string dataOrientation, object legacyFlag, object xInc)
+        {
+            using (GraphControl3 control = new GraphControl3())
+            {
+                ((_GraphControl3)control).Plot2DArrayData(table, dataLayout, dataOrientation, legacyFlag, xInc);
                 return GraphOf(control).Plots.Skip(1).Select(plot => plot.PlotData).ToArray();
             }
         }
@@ -63,14 +79,16 @@ namespace GraphControl3.Tests
             double[] jx = { 0, 0.5, 1 };
             double[][][] sharedX = { new[] { x, Rows[1] }, new[] { x, Rows[2] } };
             double[][][] multipleY = { new[] { jx, Rows[0] }, new[] { jx, Rows[1] }, new[] { jx, Rows[2] } };
+            object rows = VBScriptTable(Rows);
+            object columns = VBScriptTable(Columns);
 
-            Assert.Equal(sharedX, Plot2D(Rows, "SingleX-MultipleY", "Row Based", null, 1));
-            Assert.Equal(sharedX, Plot2D(Columns, "SingleX-MultipleY", "Column Based", null, 1));
-            Assert.Equal(sharedX, Plot2D(Rows, "SingleX-MultipleY", " ", null, 1));
-            Assert.Equal(multipleY, Plot2D(Rows, "MultipleY", "Row Based", null, 0.5));
-            Assert.Equal(multipleY, Plot2D(Columns, "MultipleY", "Column Based", null, 0.5));
-            Assert.Equal(multipleY, Plot2D(Columns, "", "", false, 0.5));
-            Assert.Equal(multipleY, Plot2D(Rows, "", "", true, 0.5));
+            Assert.Equal(sharedX, Plot2D(rows, "SingleX-MultipleY", "Row Based", null, 1));
+            Assert.Equal(sharedX, Plot2D(columns, "SingleX-MultipleY", "Column Based", null, 1));
+            Assert.Equal(sharedX, Plot2D(rows, "SingleX-MultipleY", " ", null, 1));
+            Assert.Equal(multipleY, Plot2D(rows, "MultipleY", "Row Based", null, 0.5));
+            Assert.Equal(multipleY, Plot2D(columns, "MultipleY", "Column Based", null, 0.5));
+            Assert.Equal(multipleY, Plot2D(columns, "", "", false, 0.5));
+            Assert.Equal(multipleY, Plot2D(rows, "", "", true, 0.5));
         }
 
         [Fact]
@@ -104,6 +122,15 @@ namespace GraphControl3.Tests
                 Assert.Equal(0, safety.SetInterfaceSafetyOptions(ref dispatch, 1, 1));
                 Assert.Equal(unchecked((int)0x80004005), safety.SetInterfaceSafetyOptions(ref dispatch, 2, 2));
             }
+        }
+
+        [Fact]
+        public void JavaScriptArraysPlotLikeTheSameValuesAsVBScriptArrays()
+        {
+            object[] yData = { 3.0, 23.0, 8.0 };
+            Assert.Equal(PlotY(yData), PlotY(JavaScriptArray.Create(yData)));
+            Assert.Equal(Plot2D(VBScriptTable(Rows), "SingleX-MultipleY", "Row Based", null, 1),
+                         Plot2D(JavaScriptTable(Rows), "SingleX-MultipleY", "Row Based", null, 1));
         }
     }
 }
