@@ -147,9 +147,9 @@ namespace NationalInstruments.UI.WindowsForms
             DrawGrid(graphics, axis, axis.MinorDivisions, step / 5, area, horizontal);
             DrawGrid(graphics, axis, axis.MajorDivisions, step, area, horizontal);
 
-            List<double> labels = Ticks(axis.Range, step).ToList();
+            IEnumerable<double> labels = Ticks(axis.Range, step);
             if (axis.EndLabelsAlwaysVisible)
-                labels = labels.Union(new[] { axis.Range.Minimum, axis.Range.Maximum }).ToList();
+                labels = labels.Union(new[] { axis.Range.Minimum, axis.Range.Maximum });
             Font font = axis.MajorDivisions.LabelFont ?? Font;
             using (Brush labelBrush = new SolidBrush(ForeColor))
                 foreach (double value in labels)
