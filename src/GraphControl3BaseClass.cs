@@ -192,8 +192,8 @@ namespace GraphControl3
         }
 
         /// <summary>
-        /// A blank orientation defaults to "Row Based". Runs of whitespace collapse to one space,
-        /// so "Column   Based" compares equal, but leading or trailing spaces stay.
+        /// A blank orientation defaults to "Row Based". Runs of whitespace collapse to one space and
+        /// leading or trailing spaces are trimmed, so "  Column   Based " compares equal.
         /// </summary>
         private void InitializeDefaultValuesForPlotOptions(ref string dataLayout, ref string dataOrientation)
         {
@@ -201,8 +201,8 @@ namespace GraphControl3
                 dataOrientation = TS_DataOrientationStrings[(int)TS_DataOrientation.RowBased];
 
             if (dataLayout != null)
-                dataLayout = Regex.Replace(dataLayout, @"\s+", " "); // To handle passing '  MultipleY  ' variant from VBScript where spaces may be inadvertently passed in as parameter.
-            dataOrientation = Regex.Replace(dataOrientation, @"\s+", " "); // To handle passing '   Column   Based' variant from VBScript.
+                dataLayout = Regex.Replace(dataLayout, @"\s+", " ").Trim(); // To handle passing '  MultipleY  ' variant from VBScript where spaces may be inadvertently passed in as parameter.
+            dataOrientation = Regex.Replace(dataOrientation, @"\s+", " ").Trim(); // To handle passing '   Column   Based' variant from VBScript.
         }
 
         /// <summary>
