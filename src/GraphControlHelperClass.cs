@@ -282,10 +282,10 @@ namespace GraphControl3
 
             if (axisInterval < initialAxisMaximum)
             {
-                double axisRemainder = initialAxisMaximum / axisInterval;
-                long axisDivisionsWithoutRemainder = (long)axisRemainder;
+                double axisDivisions = initialAxisMaximum / axisInterval;
+                long axisDivisionsWithoutRemainder = (long)axisDivisions;
 
-                axisMaximumWasChanged = axisRemainder != axisDivisionsWithoutRemainder;
+                axisMaximumWasChanged = axisDivisions != axisDivisionsWithoutRemainder;
                 if (axisMaximumWasChanged) newAxisMaximum = (axisDivisionsWithoutRemainder + 1) * axisInterval;
             }
 
