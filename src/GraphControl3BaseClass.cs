@@ -181,12 +181,12 @@ namespace GraphControl3
             scatterGraph.YAxes[0].MinorDivisions.GridLineStyle = GridLineStyle;
         }
 
-        private void Plot2DArrayXYGraph(double[][] datapoints, int xAxisStartIndex, double xIncrement, TS_DataOrientation dataOrientation, TS_DataLayout dataLayout)
+        private void Plot2DArrayXYGraph(double[][] datapoints, int startYArrayIndex, double xIncrement, TS_DataOrientation dataOrientation, TS_DataLayout dataLayout)
         {
             double[][] xDataPoints = null;
             double[][] yDataPoints = null;
 
-            GraphControlHelperClass.Transform2DArray(datapoints, xAxisStartIndex, xIncrement, dataOrientation, dataLayout, out xDataPoints, out yDataPoints);
+            GraphControlHelperClass.Transform2DArray(datapoints, startYArrayIndex, xIncrement, dataOrientation, dataLayout, out xDataPoints, out yDataPoints);
             GraphControlHelperClass.CreateScatterPlots(scatterGraph, scatterPlot, xDataPoints, yDataPoints);
             GraphControlHelperClass.ScaleAxesForScatterGraph(scatterGraph);
         }
